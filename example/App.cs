@@ -11,6 +11,10 @@ public static class App {
 	static readonly Sprite on = new Sprite { name = "on" }, off = new Sprite { name = "off" };
 
 	public static void Main(string[] args) {
+		if (args.Length != 1) {
+			Console.WriteLine("usage: dotnet run --project example -- PHONE");
+			return;
+		}
 		Build(args[0]);
 		Application.LoadLevel(0);
 		for (string line; !Engine.quit && (line = Console.ReadLine()) != null; ) {

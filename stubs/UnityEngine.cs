@@ -199,14 +199,14 @@ namespace UnityEngine {
 				}
 			}
 			foreach (MonoBehaviour b in All()) {
-				if (b.live) b.Send("Update");
+				if (b.live && b.started) b.Send("Update");
 			}
 			foreach (MonoBehaviour b in All()) {
 				foreach (Coroutine c in b.routines.ToArray()) c.Step();
 				b.routines.RemoveAll(c => c.done);
 			}
 			foreach (MonoBehaviour b in All()) {
-				if (b.live) b.Send("LateUpdate");
+				if (b.live && b.started) b.Send("LateUpdate");
 			}
 			Input.keys.Clear();
 		}

@@ -170,21 +170,23 @@ public class AppTests {
 	}
 
 	[Fact]
-	public void TheControlsHideAfterThreeSecondsAndAShortTapTogglesThem() {
+	public void AShortTapTogglesTheControlsAndTheyHideThreeSecondsAfterShowing() {
 		Player();
 		RectTransform panel = (RectTransform) Find("controls").transform;
-		Run("wait 2.5");
+		const string tap = "touch down 0 100 100", wait = "wait 0.1", up = "touch up 0 100 100", slide = "wait 0.6";
+		Run("wait 1");
 		Assert.Equal(0f, panel.anchoredPosition.y);
 		Assert.True(Active("settings") && Active("close"));
-		Run("wait 1.5");
+		Run(tap, wait, up, slide);
 		Assert.Equal(-150f, panel.anchoredPosition.y);
+		Assert.Equal(0f, Get<Image>("close").color.a);
 		Assert.False(Active("settings") || Active("close"));
-		Run("touch down 0 100 100", "wait 0.1", "touch up 0 100 100", "wait 0.6");
+		Run(tap, wait, up, slide, "wait 1");
 		Assert.Equal(0f, panel.anchoredPosition.y);
 		Assert.Equal(1f, Get<Image>("close").color.a);
-		Run("touch down 0 100 100", "wait 0.5", "touch up 0 100 100", "wait 0.6");
+		Run(tap, "wait 0.5", up, slide);
 		Assert.Equal(0f, panel.anchoredPosition.y);
-		Run("touch down 0 100 100", "wait 0.1", "touch up 0 100 100", "wait 0.6");
+		Run("wait 1.5");
 		Assert.Equal(-150f, panel.anchoredPosition.y);
 	}
 
