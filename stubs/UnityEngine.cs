@@ -165,8 +165,7 @@ namespace UnityEngine {
 				return;
 			}
 			foreach (MonoBehaviour b in All()) {
-				bool active = b.gameObject.activeInHierarchy;
-				if (active && !b.awoken) {
+				if (b.gameObject.activeInHierarchy && !b.awoken) {
 					b.awoken = true;
 					b.Send("Awake");
 				}
