@@ -49,9 +49,10 @@ namespace UnityEngine {
 
 		// The phone is the folder of Application.dataPath; a new one starts a new java process.
 		static string Send(string command, string target, string name, object[] args) {
-			if (phone != Path.GetDirectoryName(Application.dataPath)) {
+			string folder = Path.GetDirectoryName(Application.dataPath);
+			if (phone != folder) {
 				java?.Kill();
-				phone = Path.GetDirectoryName(Application.dataPath);
+				phone = folder;
 				string classes = typeof(AndroidJavaObject).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "java").Value;
 				java = Process.Start(new ProcessStartInfo("java") {
 					ArgumentList = { "-cp", classes, "-Dphone=" + phone, "Host" },
