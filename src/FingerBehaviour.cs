@@ -70,9 +70,9 @@ public class FingerBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 					bottomControlPanel.ShowSwitcher();
 				}
 			}
-			Tracking = false;
 			gyro.GyroOn(gyroState);
 		}
+		Tracking = false;
 		touches.Remove(data);
 	}
 #endregion

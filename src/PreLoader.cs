@@ -137,8 +137,8 @@ public class PreLoader : MonoBehaviour {
 						if(!string.IsNullOrEmpty(unpackerWWW.error)){
 							Debug.Log("Error unpacking 'jar:file://" + Application.dataPath + "!/assets/" + basenames[j] + "'");
 							error = "Failed to extract video file";
-							if(File.Exists(dir + "/" + basenames[j].Remove(basenames[j].Length - 1))){
-								File.Delete(dir + "/" + basenames[j].Remove(basenames[j].Length - 1));
+							if(File.Exists(dir + "/" + basenames[j])){
+								File.Delete(dir + "/" + basenames[j]);
 							}
 							break;
 						}
@@ -150,14 +150,18 @@ public class PreLoader : MonoBehaviour {
 						
 						Debug.Log(basenames[j] + " readed");
 						
-						// Write the bytes to internal data
-						using(FileStream stream = new FileStream(dir + "/" + basenames[j].Remove(basenames[j].Length - 1), fMode, FileAccess.Write)){
+						// Write the bytes to internal data, under the part name until the video is whole
+						using(FileStream stream = new FileStream(dir + "/" + basenames[j], fMode, FileAccess.Write)){
 							stream.Write(unpackerWWW.bytes, 0, unpackerWWW.bytes.Length);
 							stream.Close();
 						}
+						unpackerWWW.Dispose();
 						
 						slider.value += percentPerFilePart;
 						yield return null;
+					}
+					if(File.Exists(dir + "/" + basenames[j])){
+						File.Move(dir + "/" + basenames[j], dir + "/" + basenames[j].Remove(basenames[j].Length - 1));
 					}
 				}
 			}

@@ -16,6 +16,7 @@ public class SphereFlip : MonoBehaviour {
 		}
 		
 		transform.GetComponent<MeshFilter>().mesh.vertices = originalVertices;
+		transform.GetComponent<MeshFilter>().mesh.uv = originalUVs;
 	}
 	
 	// Update is called once per frame

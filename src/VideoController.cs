@@ -83,7 +83,8 @@ public class VideoController : MonoBehaviour
 
     void LateUpdate()
     {
-        if (video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING)
+        if (video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING ||
+            video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.END)
         {
             if (!isSeeking)
             {
@@ -93,10 +94,11 @@ public class VideoController : MonoBehaviour
                 // and state THIRD, position 2500 shows as 500.
                 slider.value = (position - ((int)state - 1) * duration);
 
-                // Position divided by the part number reaches duration for the first part at its
-                // end, but for later parts before their segment ends; with duration 1000 and state
-                // SECOND this fires at 2000, the start of part two.
-                if (((float)position / (int)state) >= duration)
+                // Position divided by the part number reaches duration at the end of the current
+                // part; with duration 1000 and state SECOND this fires at 2000. The third part ends
+                // with the file, where the player is at END.
+                if (((float)position / (int)state) >= duration ||
+                    video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.END)
                 {
                     Debug.Log("stop video");
                     video1.Stop();

@@ -277,7 +277,7 @@ namespace UnityEngine {
 	}
 
 	// Reads a file:// path or a jar:file://APK!/ENTRY entry at once.
-	public class WWW {
+	public class WWW : IDisposable {
 		public byte[] bytes;
 		public string error;
 		public bool isDone => true;
@@ -299,6 +299,8 @@ namespace UnityEngine {
 				error = e.Message;
 			}
 		}
+
+		public void Dispose() => bytes = null;
 	}
 }
 

@@ -250,6 +250,7 @@ public class AppTests {
 		Player();
 		Assert.Equal(new Vector3(-1, 0, 0), Get<MeshFilter>("sphere").mesh.vertices[0]);
 		Assert.Equal(new Vector3(1, 1, 1), Get<MeshFilter>("sphere").mesh.vertices[3]);
+		Assert.Equal(new Vector2(0.75f, 1), Get<MeshFilter>("sphere").mesh.uv[1]);
 	}
 
 	[Fact]
@@ -275,7 +276,10 @@ public class AppTests {
 		Run("wait 6.5");
 		Assert.False(Active("perspectivesOutro"));
 		Assert.True(Active("menu"));
-		Run("click perspectives", "wait 2", "click perspectivesClose");
+		// The third perspective ends with the file.
+		Run("click perspectives", "wait 2", "click camera3", "wait 8.5");
+		Assert.True(Active("perspectivesOutro"));
+		Run("wait 6.5", "click perspectives", "wait 2", "click perspectivesClose");
 		Assert.True(Active("menu"));
 		Assert.False(Active("perspectivesPanel") || Active("perspectivesSphere"));
 	}
@@ -285,6 +289,9 @@ public class AppTests {
 		string phone = Phone();
 		Directory.CreateDirectory(Path.Combine(phone, "cache", "old"));
 		File.WriteAllText(Path.Combine(phone, "cache", "old", "file"), "");
+		// The app is closed while chapter 1 is half joined, then started again.
+		Application.LoadLevel(0);
+		Run("wait 0.3");
 		Application.LoadLevel(0);
 		Run("wait 1");
 		Assert.InRange(Get<Slider>("progress").value, 0.4f, 0.6f);
@@ -314,8 +321,7 @@ public class AppTests {
 			Application.LoadLevel(0);
 			Run("wait 4.5");
 			Assert.Contains("Toast: Failed to extract video file", output.ToString());
-			Assert.False(File.Exists(Path.Combine(external, "chapter_2.mp4")));
-			Assert.True(File.Exists(Path.Combine(external, "chapter_3.mp4")));
+			Assert.Equal(new[] { "chapter_1.mp4", "chapter_3.mp4" }, Directory.GetFiles(external).Select(Path.GetFileName).Order());
 			Assert.False(Engine.quit);
 			Run("wait 0.2");
 			Assert.True(Engine.quit);
