@@ -20,7 +20,7 @@ public class VideoController : MonoBehaviour
     public GameObject outro;
 
     public enum Video { FIRST = 1, SECOND, THIRD }
-    private Video state;
+    private Video perspective;
 
     private int duration;
     private int position;
@@ -73,7 +73,7 @@ public class VideoController : MonoBehaviour
     void PrepareVideo()
     {
         isSeeking = false;
-        state = Video.FIRST;
+        perspective = Video.FIRST;
         Debug.Log("loading video: " + fileName);
         video1.Load("file://" + Application.persistentDataPath + "/" + fileName);
 
@@ -91,13 +91,13 @@ public class VideoController : MonoBehaviour
                 position = video1.GetSeekPosition();
                 // The file holds three perspectives back to back, each duration long; subtracting
                 // the offset of the current one maps the slider to 0..duration. With duration 1000
-                // and state THIRD, position 2500 shows as 500.
-                slider.value = (position - ((int)state - 1) * duration);
+                // and perspective THIRD, position 2500 shows as 500.
+                slider.value = (position - ((int)perspective - 1) * duration);
 
                 // Position divided by the part number reaches duration at the end of the current
-                // part; with duration 1000 and state SECOND this fires at 2000. The third part ends
-                // with the file, where the player is at END.
-                if (((float)position / (int)state) >= duration ||
+                // part; with duration 1000 and perspective SECOND this fires at 2000. The third
+                // part ends with the file, where the player is at END.
+                if (((float)position / (int)perspective) >= duration ||
                     video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.END)
                 {
                     Debug.Log("stop video");
@@ -174,7 +174,7 @@ public class VideoController : MonoBehaviour
         {
             // Slider values are relative to the current segment, so the segment offset is added
             // back.
-            video1.SeekTo(pos + ((int)state - 1) * duration);
+            video1.SeekTo(pos + ((int)perspective - 1) * duration);
         }
     }
 
@@ -213,7 +213,7 @@ public class VideoController : MonoBehaviour
     {
         // Keeps the place in time by shifting the position by whole segments; going from part 1 to
         // 3 at 400 with duration 1000 gives 2400.
-        int seekPosition = video1.GetSeekPosition() + (part - (int)state) * duration;
+        int seekPosition = video1.GetSeekPosition() + (part - (int)perspective) * duration;
 
         while (video1.GetCurrentState() != MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING)
             yield return new WaitForEndOfFrame();
@@ -235,7 +235,7 @@ public class VideoController : MonoBehaviour
         // Stops LateUpdate from overwriting the slider or triggering the end check while the seek
         // is in flight.
         isSeeking = true;
-        int seekPosition = video1.GetSeekPosition() + (part - (int)state) * duration;
+        int seekPosition = video1.GetSeekPosition() + (part - (int)perspective) * duration;
 
         // if paused wait for resume
         if (video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PAUSED)
@@ -254,8 +254,8 @@ public class VideoController : MonoBehaviour
         }
         yield return null;
         // State is updated only after the seek, because WaitForChange computes offsets from the
-        // old state.
-        state = (Video)part;
+        // old perspective.
+        perspective = (Video)part;
         isSeeking = false;
     }
 
