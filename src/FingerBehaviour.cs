@@ -47,7 +47,7 @@ public class FingerBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 	
 	private void RotateObjBy(Vector2 oldPosition, Vector2 currPosition){
 		Vector2 finalRot = currPosition - oldPosition;
-		float multiplier = 1.0f * Screen.height / cam.fieldOfView;        
+		float multiplier = Screen.height / cam.fieldOfView;        
 		Vector3 eulerRot = cam.transform.rotation.eulerAngles;
 		eulerRot += new Vector3(finalRot.y, -finalRot.x, 0) / multiplier;
 		if (eulerRot.x > 80f && eulerRot.x < 270){

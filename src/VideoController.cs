@@ -97,7 +97,7 @@ public class VideoController : MonoBehaviour
                 // Position divided by the part number reaches duration at the end of the current
                 // part; with duration 1000 and perspective SECOND this fires at 2000. The third
                 // part ends with the file, where the player is at END.
-                if (((float)position / (int)perspective) >= duration ||
+                if ((position / (int)perspective) >= duration ||
                     video1.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.END)
                 {
                     Debug.Log("stop video");
