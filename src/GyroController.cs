@@ -42,7 +42,7 @@ public class GyroController : MonoBehaviour {
 
 	void UpdateCameraBaseRotation(bool reset){
 		if (reset){
-			cameraBase = Quaternion.Euler(0, 0, 0);
+			cameraBase = Quaternion.identity;
 		}
 		
 		else{
