@@ -176,8 +176,8 @@ public class PreLoader : MonoBehaviour {
 			Application.Quit();
 		}
 		else{
-			AndroidJavaClass jc = new AndroidJavaClass("pro.jazzy.lorvefen.UnityBridge");
-			jc.CallStatic("deleteCache", context);
+			AndroidJavaClass unityBridge = new AndroidJavaClass("pro.jazzy.lorvefen.UnityBridge");
+			unityBridge.CallStatic("deleteCache", context);
 			Debug.Log(dir);
 			yield return null;	
 			Application.LoadLevel(1);
