@@ -40,7 +40,6 @@ public class SliderButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
 		Vector3[] corners = new Vector3[4];
 		float clampX = Mathf.Clamp(position.x, corners[0].x, corners[2].x);
 		float placeY = (corners[0].y - corners[2].y) / 2;
-		Vector2 finalPos = new Vector2(clampX, placeY);
-		return finalPos;
+		return new Vector2(clampX, placeY);
 	}
 }
