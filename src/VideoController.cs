@@ -253,8 +253,8 @@ public class VideoController : MonoBehaviour
             video1.SeekTo(seekPosition);
         }
         yield return null;
-        // State is updated only after the seek, because WaitForChange computes offsets from the
-        // old perspective.
+        // The perspective is updated only after the seek, because WaitForChange computes offsets
+        // from the old one.
         perspective = (Video)part;
         isSeeking = false;
     }
